@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Block {
+public partial class Block {
 	public GameObject go;
 	public Type type;
 

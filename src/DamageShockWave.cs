@@ -47,13 +47,13 @@ public class DamageShockWave : MonoBehaviour
         else if(c.GetComponent<InertObject> () != null)
             c.GetComponent<InertObject>().SetImpact(speedRatio * dir.normalized * 10f, 1000);
 
-        // Only walls within a quarter radius are removed. Their grid cell, indexed [y, x] after
+        // Only walls within a quarter radius are removed. Their grid cell, indexed [z, x] after
         // rounding, becomes Free.
         if(c.tag == "Wall" && mag < radius * 0.25f)
         {
             GameObject part = (GameObject) Instantiate(Resources.Load("Prefabs/Effects/wallParticlesRoot"), c.transform.position, Quaternion.identity);
             part.transform.parent = LevelManager.Get().GetDynamicsParent().transform;
-            LevelManager.Get().level[Mathf.RoundToInt(c.transform.position.y), Mathf.RoundToInt(c.transform.position.x)].type = Type.Free;
+            LevelManager.Get().level[Mathf.RoundToInt(c.transform.position.z), Mathf.RoundToInt(c.transform.position.x)].type = Type.Free;
             Destroy(c.gameObject);
         }
 

@@ -223,19 +223,19 @@ public class Enemy : MonoBehaviour
 
         List<int[]> tentatives = new List<int[]>();
 
-        if (x > 0 && level[y, x - 1].type == Type.Path)
+        if (x > 0 && level[y, x - 1].type == global::Type.Path)
         {
             tentatives.Add(new int[] { x - 1, y });
         }
-        if (x < level.GetLength(1) - 1 && level[y, x + 1].type == Type.Path)
+        if (x < level.GetLength(1) - 1 && level[y, x + 1].type == global::Type.Path)
         {
             tentatives.Add(new int[] { x + 1, y });
         }
-        if (y > 0 && level[y - 1, x].type == Type.Path)
+        if (y > 0 && level[y - 1, x].type == global::Type.Path)
         {
             tentatives.Add(new int[] { x, y - 1 });
         }
-        if (y < level.GetLength(0) - 1 && level[y + 1, x].type == Type.Path)
+        if (y < level.GetLength(0) - 1 && level[y + 1, x].type == global::Type.Path)
         {
             tentatives.Add(new int[] { x, y + 1 });
         }
@@ -570,14 +570,14 @@ public class Enemy : MonoBehaviour
         // Up to 20 retries to escape walls; points off the grid end the loop and are returned as
         // is.
         while (Utils.IsInRange(x, 0, width) && Utils.IsInRange(y, 0, height) &&
-                level[y, x].type == Type.Wall && MAX > 0)
+                level[y, x].type == global::Type.Wall && MAX > 0)
         {
             x = Mathf.RoundToInt(refX + UnityEngine.Random.Range(-radius, radius));
             y = Mathf.RoundToInt(refY + UnityEngine.Random.Range(-radius, radius));
             MAX--;
         }
         if (!Utils.IsInRange(x, 0, width) || !Utils.IsInRange(y, 0, height) ||
-                level[y, x].type != Type.Wall)
+                level[y, x].type != global::Type.Wall)
         {
             x_ = x;
             y_ = y;
@@ -690,19 +690,19 @@ public class Enemy : MonoBehaviour
 
         // Off-grid nodes always count as open, and only Wall tiles block.
         if (!Utils.IsInRange(node.x, 1, width) || !Utils.IsInRange(node.y, 0, height) ||
-                    level[node.y, node.x - 1].type != Type.Wall)
+                    level[node.y, node.x - 1].type != global::Type.Wall)
             result.Add(new AStarNode(node.x - 1, node.y));
 
         if (!Utils.IsInRange(node.x, 0, width - 1) || !Utils.IsInRange(node.y, 0, height) ||
-                level[node.y, node.x + 1].type != Type.Wall)
+                level[node.y, node.x + 1].type != global::Type.Wall)
             result.Add(new AStarNode(node.x + 1, node.y));
 
         if (!Utils.IsInRange(node.x, 0, width) || !Utils.IsInRange(node.y, 1, height) ||
-                level[node.y - 1, node.x].type != Type.Wall)
+                level[node.y - 1, node.x].type != global::Type.Wall)
             result.Add(new AStarNode(node.x, node.y - 1));
 
         if (!Utils.IsInRange(node.x, 0, width) || !Utils.IsInRange(node.y, 0, height - 1) ||
-                level[node.y + 1, node.x].type != Type.Wall)
+                level[node.y + 1, node.x].type != global::Type.Wall)
             result.Add(new AStarNode(node.x, node.y + 1));
 
         return result;

@@ -68,6 +68,7 @@ public class LevelManager : MonoBehaviour {
 	// Get the list of all levels
 	private void LoadLevelList() {
 		levelNames = new List<string>(Directory.GetFiles("Levels", "*.png"));
+		levelNames.Sort(string.CompareOrdinal);
 		// Drops every file that fails to decode or lacks exactly one player; LoadNextLevel follows
 		// the order of what remains.
 		levelNames.RemoveAll((string s) => (CheckLevel(s) == null));
