@@ -62,9 +62,7 @@ public class JobTests {
 	[Fact]
 	public void SlashStunsTheGuardsInItsArcAndCountsTheKills() {
 		Open("t-arena");
-		Aim(new Vector3(4, 0, 5));
-		Press("Fire1");
-		Seconds(0.3f);
+		Slash(new Vector3(4, 0, 5));
 		Assert.Empty(Tagged("Enemy"));
 		Assert.Equal(2, Tagged("StunnedEnemy").Length);
 		Walk(0, -1, 0.6f);
@@ -97,9 +95,7 @@ public class JobTests {
 	public void BodyIsGrabbedDroppedAndThrownAndBouncesOffWalls() {
 		GameObject player = Open("t-arena");
 		Walk(-1, 0, 0.3f);
-		Aim(new Vector3(4, 0, 5));
-		Press("Fire1");
-		Seconds(0.3f);
+		Slash(new Vector3(4, 0, 5));
 		GameObject body = Tagged("StunnedEnemy").Single();
 		Walk(0, 1, 0.1f);
 		Assert.Contains("Grab - Zoom", Texts("Label"));
@@ -269,9 +265,7 @@ public class JobTests {
 	public void AThrownBodyOrAShockWaveMakesAGuardCheckAndSearch() {
 		Open("t-arena");
 		Walk(-1, 0, 0.3f);
-		Aim(new Vector3(4, 0, 5));
-		Press("Fire1");
-		Seconds(0.3f);
+		Slash(new Vector3(4, 0, 5));
 		Walk(0, 1, 0.1f);
 		Press("Fire3");
 		Aim(new Vector3(8, 0, 8));

@@ -86,6 +86,15 @@ static class Play {
 		Frames(1);
 	}
 
+	/// <summary>
+	/// A whole slash towards a point of the ground.
+	/// </summary>
+	public static void Slash(Vector3 at) {
+		Aim(at);
+		Press("Fire1");
+		Seconds(0.3f);
+	}
+
 	public static void Key(KeyCode key) {
 		Input.Press(key);
 		Frames(1);

@@ -10,18 +10,14 @@ public class RuleTests {
 	public void SlashIsStoppedByAWallAndSetsOffABombInItsArc() {
 		Open("t-alert");
 		Walk(0, -1, 0.13f);
-		Aim(new Vector3(4, 0, 3));
-		Press("Fire1");
-		Seconds(0.3f);
+		Slash(new Vector3(4, 0, 3));
 		Assert.Single(Tagged("Enemy"));
 
 		Open("t-arena");
 		Weapon("Bombs");
 		Press("Fire2");
 		Walk(1, 0, 0.3f);
-		Aim(new Vector3(6, 0, 3));
-		Press("Fire1");
-		Seconds(0.3f);
+		Slash(new Vector3(6, 0, 3));
 		Assert.Empty(Tagged("Bomb"));
 		Assert.NotNull(GameObject.Find("DamageShockWaveRoot"));
 	}
