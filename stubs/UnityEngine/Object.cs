@@ -96,7 +96,6 @@ namespace UnityEngine {
 			Add(transform);
 			if (inScene)
 				Engine.objects.Add(this);
-			Engine.collidersChanged = true;
 		}
 
 		internal void Add(Component c) {
