@@ -124,7 +124,7 @@ public class AStar {
 					openSet.Add(neighbor);
 					neighbor.h = neighbor.DistanceTo(end);
 					isBetter = true;
-				} else if (tentative_g < neighbor.g) {
+				} else if (tentative_g < openSet.Find((AStarNode n) => n.Equals(neighbor)).g) {
 					isBetter = true;
 				}
 				if (isBetter) {

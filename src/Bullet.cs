@@ -17,11 +17,11 @@ public class Bullet : MonoBehaviour
         direction.Normalize();
         transform.rotation = Quaternion.LookRotation(direction);
 
-        player = GameObject.FindGameObjectWithTag("Player");
-        playerScript = player.GetComponent<Player>();
-
         // Bullets always expire after one second; at speed 200 that caps range at about 200 units.
         Destroy(gameObject, 1);
+
+        player = GameObject.FindGameObjectWithTag("Player");
+        playerScript = player.GetComponent<Player>();
     }
 
     // Update is called once per frame

@@ -21,9 +21,9 @@ public class DamageShockWave : MonoBehaviour
     {
         // Shock wave visual expension
         float nTime = (Time.time - start) / duration;
-        // The scale is the diameter, 2 * radius * nTime. Alpha rises with nTime.
+        // The scale is the diameter, 2 * radius * nTime. Alpha falls with nTime.
         transform.localScale = new Vector3(radius * nTime * 2f, 1, radius * nTime * 2f);
-        GetComponentInChildren<Renderer>().material.color = new Color(1, 1, 1, nTime);
+        GetComponentInChildren<Renderer>().material.color = new Color(1, 1, 1, 1 - nTime);
 
         // Destroy
         if(nTime > 1f)

@@ -6,9 +6,10 @@ public class Enemy : MonoBehaviour
 {
     /// <summary>
     /// Move patrols corridors, Alert chases and shoots, Search paths to random points near a
-    /// target, GoBack returns to the patrol point, DirectCheck walks up to a seen object.
+    /// target, GoBack returns to the patrol point, DirectCheck walks up to a seen object. None holds
+    /// until Start sets Move.
     /// </summary>
-    enum EnemyState { Move, Alert, Search, GoBack, DirectCheck }
+    enum EnemyState { None, Move, Alert, Search, GoBack, DirectCheck }
 
     /// <summary>
     /// Indexed [y, x], with y taken from world z; width is dimension 1, height dimension 0.
@@ -544,7 +545,7 @@ public class Enemy : MonoBehaviour
             if (Global.showAStar)
             {
                 List<AStarNode> closedSet = aStar.GetClosedSet();
-                List<AStarNode> openSet = aStar.GetClosedSet();
+                List<AStarNode> openSet = aStar.GetOpenSet() ?? new List<AStarNode>();
 
                 foreach (AStarNode node in closedSet)
                 {
@@ -660,7 +661,7 @@ public class Enemy : MonoBehaviour
                 distance = (c.collider.transform.position - transform.position).magnitude;
                 // Shock waves are heard rather than seen: counted when the guard is inside their
                 // radius, half their x scale.
-                if (distance < c.transform.localScale.x / 2)
+                if (distance < c.transform.localScale.x / 2 && !suspiciousThingsChecked.Contains(c.gameObject))
                 {
                     suspiciousObjects.Add(c.gameObject);
                 }

@@ -68,10 +68,11 @@ public class MenuManager : MonoBehaviour {
 			if (GUI.Button(new Rect(marginW + (nbRows - 1) * (blockW + marginW), 0.05f * h, blockW, blockH), "Quit"))
 				Application.Quit();
 
+			// Title label
+			GUI.Label(new Rect(marginW, marginH, w, 0.15f * h), "World Of Ninjas");
+
 			// Draw each button with its image and the name of the level as text
 			for (int i = 0; i < levelNames.Count; i++) {
-				// Title label
-				GUI.Label(new Rect(marginW, marginH, w, 0.15f * h), "World Of Ninjas");
 				// Integer division to get the row and the col
 				int row = (i / nbCols), col = i % nbCols;
 				// Level button

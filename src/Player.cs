@@ -388,7 +388,10 @@ public class Player : MonoBehaviour
 
         // Escape for menu mode
         if (Input.GetKeyDown (KeyCode.Escape) && life > 0 && !levelFinished)
+        {
             showMenu = !showMenu;
+            showWeaponMenu = false;
+        }
 
         // Enemy state bubble
         if(Input.GetKeyDown(Global.enemyStateKey))

@@ -24,7 +24,7 @@ public class ShockWave : MonoBehaviour
     {
         float nTime = (Time.time - start) / duration;
         transform.localScale = new Vector3(radius * nTime * 2f, 1, radius * nTime * 2f);
-        GetComponentInChildren<Renderer>().material.color = new Color(1, 1, 1, nTime);
+        GetComponentInChildren<Renderer>().material.color = new Color(1, 1, 1, 1 - nTime);
         if(nTime > 1f)
             Destroy(gameObject);
     }

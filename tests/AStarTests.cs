@@ -25,7 +25,7 @@ public class AStarTests {
 	}
 
 	[Fact]
-	public void FindsTheWayRoundAWallAndNoneToAWalledInEnd() {
+	public void FindsTheShortestWayRoundWallsAndNoneToAWalledInEnd() {
 		List<AStarNode> path;
 		Assert.True(Run(Over("..#..", "..#..", "....."), 0, 0, 4, 0, out path));
 		Assert.Equal(9, path.Count);
@@ -35,6 +35,9 @@ public class AStarTests {
 			Assert.Equal(1, path[i].DistanceTo(path[i - 1]));
 			Assert.False(path[i].x == 2 && path[i].y < 2);
 		}
+
+		Assert.True(Run(Over("...", "...", ".#.", "...", "##.", "..."), 1, 0, 0, 5, out path));
+		Assert.Equal(9, path.Count);
 
 		Assert.False(Run(Over("..#.#", "..###", "....."), 0, 0, 3, 0, out path));
 		Assert.Null(path);

@@ -81,6 +81,10 @@ public class JobTests {
 		Key(KeyCode.Space);
 		Assert.Equal(0, Time.timeScale);
 		Assert.Equal(new[] { "Arrows", "Bombs", "Mines" }, Texts("Button"));
+		Key(KeyCode.Escape);
+		Assert.Equal(1, Time.timeScale);
+		Key(KeyCode.Space);
+		Assert.Equal(new[] { "Arrows", "Bombs", "Mines" }, Texts("Button"));
 		Click("Mines");
 		Frames(1);
 		Assert.Equal(1, Time.timeScale);
@@ -167,8 +171,12 @@ public class JobTests {
 	public void GuardShootsThePlayerDownAndGameOverComesTwoSecondsLater() {
 		GameObject player = Open("t-alert");
 		Walk(1, 0, 0.43f);
-		for (int i = 0; i < 1000 && Life(player) > 0; i++)
+		// Holds the player where the guard saw it, so the shots' push cannot take it out of sight.
+		Vector3 seen = player.transform.position;
+		for (int i = 0; i < 1000 && Life(player) > 0; i++) {
+			player.transform.position = seen;
 			Frames(1);
+		}
 		Assert.Equal(0, Life(player));
 		Seconds(1.9f);
 		Assert.False(Shows("Game Over"));
@@ -210,9 +218,12 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void GuardPatrolsThePathWithoutTurningBack() {
+	public void GuardPatrolsThePathAtItsOwnSpeedWithoutTurningBack() {
 		Open("t-patrol");
 		GameObject guard = Tagged("Enemy").Single();
+		Vector3 start = guard.transform.position;
+		Frames(40);
+		Assert.InRange((guard.transform.position - start).magnitude, 0.47f, 0.79998f);
 		var tiles = new System.Collections.Generic.List<string>();
 		for (int i = 0; i < 2000; i++) {
 			Frames(1);
